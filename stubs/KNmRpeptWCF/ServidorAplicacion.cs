@@ -112,10 +112,11 @@ namespace KNmRpeptWCF
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
-            Registrar("AS_GetRecords", ProviderName, CommandText, string.Join("|", Params));
+            var parametros = string.Join("|", Params);
+            Registrar("AS_GetRecords", ProviderName, CommandText, parametros);
             RecsOut = Params.Length;
             OwnerData = ProviderName;
-            return Encoding.UTF8.GetBytes(ProviderName + "|" + CommandText + "|" + string.Join("|", Params));
+            return Encoding.UTF8.GetBytes(ProviderName + "|" + CommandText + "|" + parametros);
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
