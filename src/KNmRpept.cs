@@ -41,8 +41,9 @@ namespace KNmRpeptBD
         private string g_valueB;
 
         /// <summary>
-        /// Forwards a delta to the server. A dropped connection or timeout triggers one reconnect
-        /// and a single retry; a failure on the retry escapes the catch block unconverted.
+        /// Forwards a delta to the server. A dropped connection triggers one reconnect and a single
+        /// retry; a failure on the retry escapes the catch block unconverted. A timeout is not
+        /// retried, since the server may already have applied the delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -65,11 +66,9 @@ namespace KNmRpeptBD
                 var res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return res == null ? DBNull.Value : res;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                var res = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return res == null ? DBNull.Value : res;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -78,8 +77,7 @@ namespace KNmRpeptBD
         }
 
         /// <summary>
-        /// Fetches records. The same reconnect-and-retry-once rule applies on connection loss or
-        /// timeout.
+        /// Fetches records. A connection loss or timeout triggers one reconnect and a single retry.
         /// </summary>
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
@@ -464,8 +462,9 @@ namespace KNmRpeptBD
         }
 
         /// <summary>
-        /// Runs SQL on the server. The input is cast again inside each retry block because the
-        /// variable from the try block is not in scope there.
+        /// Runs SQL on the server. The input is cast again inside the retry block because the
+        /// variable from the try block is not in scope there. A timeout is not retried, since the
+        /// server may already have executed the statement.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -490,14 +489,9 @@ namespace KNmRpeptBD
                 pDataOUT = datosSal;
                 return res;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                var datos = (object[])pDataIN;
-                object[] datosSal;
-                var res = com.EjecutarSQL(datos, out datosSal, out pStError);
-                pDataOUT = datosSal;
-                return res;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
@@ -522,12 +516,14 @@ namespace KNmRpeptBD
 
         /// <summary>
         /// Settings are stored before the channel is created so a later reconnect uses the same
-        /// values. The previous channel is replaced without being closed.
+        /// values. The previous channel is aborted before it is replaced.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+
+            if (com != null) ((IClientChannel)com).Abort();
 
             var factory = new ServiceWrapper<IKNmRpeptWCF>(valueA, valueB);
             com = factory.Channel;

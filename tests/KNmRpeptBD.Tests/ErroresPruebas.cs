@@ -23,9 +23,10 @@ namespace KNmRpeptBD.Tests
         {
             var componente = servidor.Conectar("");
             servidor.Reiniciar();
-            object datosSal;
-            string error;
-            var ex = Assert.Throws<COMException>(() => componente.EjecutarSQL(new object[] { "SELECT 1" }, out datosSal, out error));
+            int registros;
+            object parametros = null;
+            object ownerData = null;
+            var ex = Assert.Throws<COMException>(() => componente.AS_GetRecords("dspNomina", -1, out registros, 0, "SELECT 1", ref parametros, ref ownerData));
             Assert.Equal("Usuario o clave vacios", ex.Message);
         }
 

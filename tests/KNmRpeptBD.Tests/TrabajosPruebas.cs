@@ -92,6 +92,11 @@ namespace KNmRpeptBD.Tests
             Assert.Equal(new object[] { "SELECT 1" }, datosSal);
             Assert.Equal(1, componente.EjecutarSQL(new object[] { "" }, out datosSal, out error));
             Assert.Equal("Sentencia vacia", error);
+
+            // A timeout is not retried: the statement may already have run.
+            servidor.Reiniciar();
+            var salida = Servidor.Capturar(() => Assert.Throws<COMException>(() => componente.EjecutarSQL(new object[] { "INSERT 2" }, out datosSal, out error)));
+            Assert.DoesNotContain("INSERT 2", salida);
         }
 
         [Fact]
@@ -111,10 +116,16 @@ namespace KNmRpeptBD.Tests
         {
             int errores;
             object ownerData = null;
-            var resultado = servidor.Conectar().AS_ApplyUpdates("dspNomina", new byte[] { 1, 2 }, 0, out errores, ref ownerData);
+            var componente = servidor.Conectar();
+            var resultado = componente.AS_ApplyUpdates("dspNomina", new byte[] { 1, 2 }, 0, out errores, ref ownerData);
             Assert.Same(DBNull.Value, resultado);
             Assert.Equal(0, errores);
             Assert.Equal("dspNomina", ownerData);
+
+            // A timeout is not retried: the delta may already have been applied.
+            servidor.Reiniciar();
+            var salida = Servidor.Capturar(() => Assert.Throws<COMException>(() => componente.AS_ApplyUpdates("dspEmpresas", new byte[] { 3 }, 0, out errores, ref ownerData)));
+            Assert.DoesNotContain("dspEmpresas", salida);
         }
 
         [Fact]
@@ -165,12 +176,6 @@ namespace KNmRpeptBD.Tests
             object ownerData = null;
             var paquete = componente.AS_GetRecords("dspNomina", -1, out registros, 0, "SELECT 2", ref parametros, ref ownerData);
             Assert.Equal("dspNomina|SELECT 2|9", Encoding.UTF8.GetString((byte[])paquete));
-
-            servidor.Reiniciar();
-            object datosSal;
-            string error;
-            Assert.Equal(0, componente.EjecutarSQL(new object[] { "SELECT 3" }, out datosSal, out error));
-            Assert.Equal(new object[] { "SELECT 3" }, datosSal);
         }
 
         [Fact]
