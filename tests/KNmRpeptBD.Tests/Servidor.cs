@@ -4,6 +4,10 @@ using System.ServiceModel;
 using System.Threading;
 using KNmRpeptBD;
 
+// Mono's configuration reading is not safe when two hosts open at once, and the servers share the
+// standard output, so the test classes run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace KNmRpeptBD.Tests
 {
     /// <summary>
