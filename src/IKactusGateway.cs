@@ -12,7 +12,7 @@ namespace KNmRpeptBD
         /// <summary>
         /// Must be called before any other member, since it creates the service channel.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
 
         /// <summary>
         /// Its input is kept and replayed when the component reconnects.

@@ -36,9 +36,9 @@ namespace KNmRpeptBD
         /// Endpoint settings from the last Set_Appserver call, reused by InicializaServer to
         /// rebuild the channel.
         /// </summary>
-        private string g_valueA;
+        private string g_servidor;
 
-        private string g_valueB;
+        private string g_puerto;
 
         /// <summary>
         /// Forwards a delta to the server. A dropped connection triggers one reconnect and a single
@@ -508,7 +508,7 @@ namespace KNmRpeptBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw ((new COMException(g_Txterror)));
@@ -518,14 +518,14 @@ namespace KNmRpeptBD
         /// Settings are stored before the channel is created so a later reconnect uses the same
         /// values. The previous channel is aborted before it is replaced.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
 
             if (com != null) ((IClientChannel)com).Abort();
 
-            var factory = new ServiceWrapper<IKNmRpeptWCF>(valueA, valueB);
+            var factory = new ServiceWrapper<IKNmRpeptWCF>(pStServidor, pStPuerto);
             com = factory.Channel;
         }
 

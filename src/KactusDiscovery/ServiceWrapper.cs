@@ -3,9 +3,8 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the session channel to the application server: valueA is the server's host name and
-    /// valueB its port, so the contract T is reached at net.tcp://valueA:valueB/{name of T} over
-    /// a NetTcpBinding without security.
+    /// Builds the session channel to the application server: the contract T is reached at
+    /// net.tcp://servidor:puerto/{name of T} over a NetTcpBinding without security.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -14,9 +13,9 @@ namespace KactusDiscovery
         /// </summary>
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
-            var direccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            var direccion = new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/" + typeof(T).Name);
             var fabrica = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), direccion);
             Channel = fabrica.CreateChannel();
         }
