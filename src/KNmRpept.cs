@@ -93,9 +93,8 @@ namespace KNmRpeptBD
                 Params = "";
             }
             // An array from the caller is sent as is; any single value is wrapped in a one-element
-            // array to match the service signature. The DBNull test is always true here, since
-            // DBNull was replaced above.
-            var parametros = Params is object[] && !(Params is DBNull)
+            // array to match the service signature.
+            var parametros = Params is object[]
                 ? (object[])Params
                 : new[] { Params };
             try
@@ -274,9 +273,8 @@ namespace KNmRpeptBD
             try
             {
                 g_data_in = p_data_in;
-                var datos = (object[])p_data_in;
                 object[] datoSal;
-                var res = com.ProgramLogin(datos, out datoSal, out p_txtError);
+                var res = com.ProgramLogin((object[])p_data_in, out datoSal, out p_txtError);
                 p_data_out = datoSal;
                 return res;
             }
@@ -387,9 +385,8 @@ namespace KNmRpeptBD
         {
             try
             {
-                var arrPrograma = (object[])pArrPrograma;
                 object[] datosSal;
-                com.BuscarPathProgramaArreglo(arrPrograma, pStParams, pStTipUsua, pStCodUsua, out datosSal);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out datosSal);
                 pDataOUT = datosSal;
             }
             catch (FaultException ex)
@@ -414,9 +411,7 @@ namespace KNmRpeptBD
         {
             try
             {
-                var datos = (object[])pDataIN;
-                var res = com.GenerarRMT(datos);
-                return res;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -440,8 +435,7 @@ namespace KNmRpeptBD
         {
             try
             {
-                var datos = (object[])pDataIN;
-                com.AsignaEmpresa(datos);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -462,17 +456,15 @@ namespace KNmRpeptBD
         }
 
         /// <summary>
-        /// Runs SQL on the server. The input is cast again inside the retry block because the
-        /// variable from the try block is not in scope there. A timeout is not retried, since the
-        /// server may already have executed the statement.
+        /// Runs SQL on the server. A timeout is not retried, since the server may already have
+        /// executed the statement.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
             try
             {
-                var datos = (object[])pDataIN;
                 object[] datosSal;
-                var res = com.EjecutarSQL(datos, out datosSal, out pStError);
+                var res = com.EjecutarSQL((object[])pDataIN, out datosSal, out pStError);
                 pDataOUT = datosSal;
                 return res;
             }
@@ -483,9 +475,8 @@ namespace KNmRpeptBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var datos = (object[])pDataIN;
                 object[] datosSal;
-                var res = com.EjecutarSQL(datos, out datosSal, out pStError);
+                var res = com.EjecutarSQL((object[])pDataIN, out datosSal, out pStError);
                 pDataOUT = datosSal;
                 return res;
             }
@@ -511,7 +502,7 @@ namespace KNmRpeptBD
             Set_Appserver(g_servidor, g_puerto);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
-                throw ((new COMException(g_Txterror)));
+                throw new COMException(g_Txterror);
         }
 
         /// <summary>
@@ -525,8 +516,7 @@ namespace KNmRpeptBD
 
             if (com != null) ((IClientChannel)com).Abort();
 
-            var factory = new ServiceWrapper<IKNmRpeptWCF>(pStServidor, pStPuerto);
-            com = factory.Channel;
+            com = new ServiceWrapper<IKNmRpeptWCF>(pStServidor, pStPuerto).Channel;
         }
 
         /// <summary>
@@ -540,7 +530,7 @@ namespace KNmRpeptBD
             {
                 ((IClientChannel)com).Abort();
             }
-            else { ((ICommunicationObject)((IClientChannel)com)).Close(); }
+            else { ((IClientChannel)com).Close(); }
         }
     }
 }
